@@ -138,7 +138,7 @@ namespace KPePargeWCF
             lock (Proveedores)
             {
                 var registros = Registros(ProviderName);
-                var leidos = Count == -1 ? registros.ToList() : registros.Take(Count).ToList();
+                var leidos = (Count == -1 ? registros : registros.Take(Count)).ToList();
                 RecsOut = leidos.Count;
                 return Encoding.UTF8.GetBytes(string.Concat(leidos.Select(r => r + "\n")));
             }

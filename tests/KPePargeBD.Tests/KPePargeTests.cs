@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
-using KPePargeBD;
 using Xunit;
 
 namespace KPePargeBD.Tests
@@ -31,10 +30,22 @@ namespace KPePargeBD.Tests
             host.Abort();
         }
 
-        private KPeParge Conectar(string usuario)
+        private KPeParge Nuevo()
         {
             var kpe = new KPeParge();
             kpe.Set_Appserver("localhost", puerto.ToString());
+            return kpe;
+        }
+
+        private void Reiniciar()
+        {
+            host.Close();
+            host = KPePargeWCF.KPePargeWCF.Abrir(puerto);
+        }
+
+        private KPeParge Conectar(string usuario)
+        {
+            var kpe = Nuevo();
             object salida;
             string error;
             kpe.ProgramLogin(new object[] { usuario }, out salida, out error);
@@ -44,9 +55,8 @@ namespace KPePargeBD.Tests
         [Fact]
         public void ProgramLoginAceptaUsuarioYRechazaVacio()
         {
-            using (var kpe = new KPeParge())
+            using (var kpe = Nuevo())
             {
-                kpe.Set_Appserver("localhost", puerto.ToString());
                 object salida;
                 string error;
                 Assert.Equal(0, kpe.ProgramLogin(new object[] { "ana" }, out salida, out error));
@@ -141,8 +151,7 @@ namespace KPePargeBD.Tests
         [Fact]
         public void FallosLleganComoCOMException()
         {
-            var sinIngreso = new KPeParge();
-            sinIngreso.Set_Appserver("localhost", puerto.ToString());
+            var sinIngreso = Nuevo();
             Assert.Throws<COMException>(() => sinIngreso.BuscarFechaServidor());
             var cerrado = Conectar("ana");
             cerrado.Dispose();
@@ -155,19 +164,16 @@ namespace KPePargeBD.Tests
             using (var kpe = Conectar("ana"))
             {
                 kpe.AsignaEmpresa(new object[] { "EMP01" });
-                host.Close();
-                host = KPePargeWCF.KPePargeWCF.Abrir(puerto);
+                Reiniciar();
                 object salida, parametros = DBNull.Value, ownerData = null;
                 string error;
                 int leidos;
                 Assert.Equal(0, kpe.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
                 Assert.Equal(new object[] { null, "SELECT 1" }, salida);
-                host.Close();
-                host = KPePargeWCF.KPePargeWCF.Abrir(puerto);
+                Reiniciar();
                 kpe.AS_GetRecords("VACIO", -1, out leidos, 0, "", ref parametros, ref ownerData);
                 Assert.Equal(0, leidos);
-                host.Close();
-                host = KPePargeWCF.KPePargeWCF.Abrir(puerto);
+                Reiniciar();
                 var ex = Assert.Throws<COMException>(() => kpe.Generic(new object[] { "a" }, out salida));
                 Assert.Contains("El tiempo de inactividad", ex.Message);
             }
