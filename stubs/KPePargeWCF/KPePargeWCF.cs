@@ -30,7 +30,7 @@ namespace KPePargeWCF
         public static ServiceHost Abrir(int puerto)
         {
             var host = new ServiceHost(typeof(KPePargeWCF));
-            host.AddServiceEndpoint(typeof(IKPePargeWCF), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IKPePargeWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + puerto + "/IKPePargeWCF");
             host.Open();
             return host;
