@@ -276,9 +276,8 @@ namespace KPePargeBD
             try
             {
                 g_data_in = p_data_in;
-                var _p_data_in = (object[]) p_data_in;
                 object[] _p_data_out; 
-                int ret = com.ProgramLogin(_p_data_in, out _p_data_out, out p_txtError);
+                int ret = com.ProgramLogin((object[]) p_data_in, out _p_data_out, out p_txtError);
                 p_data_out = _p_data_out;
                 return ret;
             }
@@ -394,9 +393,8 @@ namespace KPePargeBD
         {
             try
             {
-                var _pArrPrograma = (object[]) pArrPrograma;
                 object[] _pDataOUT;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException ex)
@@ -422,9 +420,7 @@ namespace KPePargeBD
         {
             try
             {
-                var _pDataIN = (object[]) pDataIN;
-                int ret=com.GenerarRMT(_pDataIN);
-                return ret;
+                return com.GenerarRMT((object[]) pDataIN);
             }
             catch (FaultException ex)
             {
@@ -448,8 +444,7 @@ namespace KPePargeBD
         {
             try
             {
-                var _pDataIN = (object[]) pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[]) pDataIN);
             }
             catch (FaultException ex)
             {
@@ -473,9 +468,8 @@ namespace KPePargeBD
         {
             try
             {
-                var _pDataIN = (object[]) pDataIN;
                 object[] _pDataOUT;
-                var ret = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                var ret = com.EjecutarSQL((object[]) pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return ret;
             }
@@ -486,18 +480,16 @@ namespace KPePargeBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var _pDataIN = (object[]) pDataIN;
                 object[] _pDataOUT;
-                var ret = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                var ret = com.EjecutarSQL((object[]) pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return ret;            
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var _pDataIN = (object[]) pDataIN;
                 object[] _pDataOUT;
-                var ret = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                var ret = com.EjecutarSQL((object[]) pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return ret;
             }
