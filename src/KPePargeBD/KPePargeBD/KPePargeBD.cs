@@ -82,7 +82,7 @@ namespace KPePargeBD
 
             object[] o_arreglo;
 
-            if (Params is Object[] && !(Params is DBNull))
+            if (Params is object[])
                 o_arreglo = (object[]) Params;
             else
             {
